@@ -25,8 +25,10 @@ namespace RATM_Profiler
     public Profiler()
     {
       InitializeComponent();
-      // The window is never shown. It only keeps profiling running until it closes.
+      // The window is never shown. It only keeps profiling running until it closes. Its handle is
+      // created without showing it, which raises SourceInitialized and so OnSourceInitialized.
       Visibility = Visibility.Hidden;
+      new System.Windows.Interop.WindowInteropHelper(this).EnsureHandle();
     }
 
     protected override void OnSourceInitialized(EventArgs e)
