@@ -1,6 +1,5 @@
-// Stand-in for the vendor's Saitek.Folders: the vendor's folders among the machine's special folders.
+// Stand-in for the vendor's Saitek.Folders: its root folders, taken from the machine's special folders.
 using System;
-using System.IO;
 
 namespace Saitek
 {
@@ -8,12 +7,12 @@ namespace Saitek
     {
         public static string MadCatzRoot
         {
-            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "MadCatz"); }
+            get { return Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData); }
         }
 
         public static string MadCatzProgramsRoot
         {
-            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "MadCatz"); }
+            get { return Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles); }
         }
     }
 }
