@@ -59,6 +59,7 @@ namespace RATm
         private bool m_ledTimeoutUpdated = false;
 
         private Saitek.Devices.HidDeviceReader m_deviceReader = null;
+        private System.Threading.Thread m_batteryThread = null;
 
         #endregion
 
@@ -141,6 +142,14 @@ namespace RATm
                         }
                     }
                     catch { }
+
+                    // Not the data interface, or probing it failed: release it before the next
+                    // entry is opened.
+                    if (device != null)
+                    {
+                        device.Dispose();
+                        device = null;
+                    }
                 }
 
                 if (found)
@@ -383,8 +392,8 @@ namespace RATm
                 m_deviceReader.HidDataReceived += Event_HidDataReceived;
                 m_deviceReader.StartReadThread();
                 m_runBatteryReadThread = true;
-                var thread = new System.Threading.Thread(Thread_BatteryReader);
-                thread.Start();
+                m_batteryThread = new System.Threading.Thread(Thread_BatteryReader);
+                m_batteryThread.Start();
             }
             else
             {
@@ -604,13 +613,14 @@ namespace RATm
 
         /// <summary>
         /// Runs as a background thread so it does not keep the process alive. It polls once per
-        /// second, and the reply is handled by the 0xF1 case of Event_HidDataReceived.
+        /// second, and the reply is handled by the 0xF1 case of Event_HidDataReceived. It ends once
+        /// the flag is cleared or SetupDataAcquisition has started another one in its place.
         /// </summary>
         private void Thread_BatteryReader()
         {
             System.Threading.Thread.CurrentThread.IsBackground = true;
 
-            while (m_runBatteryReadThread)
+            while (m_runBatteryReadThread && m_batteryThread == System.Threading.Thread.CurrentThread)
             {
                 SendDataToDevice(RequestBatteryLevel);
                 System.Threading.Thread.Sleep(1000);
