@@ -48,8 +48,8 @@ namespace RATm
 
         Threading m_threadHelper = new Threading();
 
-        private Saitek.Devices.DpiDevice s_device;
-        private Saitek.Devices.HidDevice s_dataDevice;
+        private Saitek.Devices.DpiDevice m_device;
+        private Saitek.Devices.HidDevice m_dataDevice;
 
         private bool m_precisionAimUpdated = false;
         private bool m_acPanUpdated = false;
@@ -233,16 +233,16 @@ namespace RATm
         {
             get
             {
-                return s_device;
+                return m_device;
             }
             set
             {
-                if (s_device != null)
+                if (m_device != null)
                 {
-                    s_device.Dispose();
+                    m_device.Dispose();
                 }
 
-                s_device = value;
+                m_device = value;
             }
         }
 
@@ -253,16 +253,16 @@ namespace RATm
         {
             get
             {
-                return s_dataDevice;
+                return m_dataDevice;
             }
             set
             {
-                if (s_dataDevice != null)
+                if (m_dataDevice != null)
                 {
-                    s_dataDevice.Dispose();
+                    m_dataDevice.Dispose();
                 }
 
-                s_dataDevice = value;
+                m_dataDevice = value;
             }
         }
 
