@@ -39,7 +39,7 @@ namespace RATm
             w_knowledgeBaseButton.Content = Localize.Knowledgebase.ToUpper();
             w_submitTicketButton.Content = Localize.SubmitATicket.ToUpper();
 
-            w_turorialVideoTextBlock.Text = Localize.TutorialVideo;
+            w_tutorialVideoTextBlock.Text = Localize.TutorialVideo;
             w_programmingManualTextBlock.Text = Localize.ReadProgrammingManual;
             w_quickStartTextBlock.Text = Localize.QuickStartGuide;
         }
